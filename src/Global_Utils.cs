@@ -29,7 +29,7 @@ namespace PST_RestorerLogic
                 {
                     //Unicode Encode Covering all characterset
                     byte[] byteContents = Encoding.Unicode.GetBytes(strText);
-                    SHA256 hash = new SHA256CryptoServiceProvider();
+                    using SHA256 hash = new SHA256CryptoServiceProvider();
                     byte[] hashText = hash.ComputeHash(byteContents);
 
                    //32Byte hashText separate

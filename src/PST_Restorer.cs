@@ -144,6 +144,7 @@ namespace PST_RestorerLogic
 
                     // release strsore if in use.
                     tmpPST.Remove();
+                    tmpPST = null;
                 } // end : for each file (which we assume is a folder)
 
                 DirectoryInfo[] subFolders = di.GetDirectories();
