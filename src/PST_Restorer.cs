@@ -111,9 +111,9 @@ namespace PST_RestorerLogic
                         // reuses the existing folder and merges into it.
                         destFolder = root.Folders.Add(DataFileName, Missing.Value);
                     }
-                    catch (Exception ex_0)
+                    catch (Exception ex)
                     {
-                        WriteToLog(ex_0.Message);
+                        WriteToLog(ex.Message);
                         WriteToLog("Error in adding new folder name, will try to get exisitng...");
 
                         // get any existing folders with this name.
