@@ -90,7 +90,6 @@ namespace PST_RestorerLogic
                     
                     // read whereis this folder -> where should it be copiedd to later.
                     tmpPST = curSession.Stores.AddPSTStore(fi.FullName, Missing.Value, Missing.Value);
-                    int itemCount = 1;
 
                     FileInfo[] syncFileInfos = di.GetFiles("*.DK_ExchSyncData");
                     // Only the first sync file in the folder is read; a folder holding data files
@@ -134,9 +133,9 @@ namespace PST_RestorerLogic
 
                     // Redemption item collections are 1-based, so the loop runs from 1 through
                     // Count inclusive.
-                    for (itemCount = 1; itemCount <= tmpPST.IPMRootFolder.Items.Count; itemCount++)
+                    for (int itemCount = 1; itemCount <= tmpPST.IPMRootFolder.Items.Count; itemCount++)
                     {
-                        ((IRDOMail)tmpPST.IPMRootFolder.Items[itemCount]).CopyTo(destFolder);
+                        tmpPST.IPMRootFolder.Items[itemCount].CopyTo(destFolder);
                     }
                     // Saves the target store after every source file so the messages copied so far
                     // are written out.
